@@ -100,11 +100,11 @@ public class BoardData {
 		Vector3 pos = p.gameObject.transform.localPosition;
 		// Half a cell is added before truncating, so near the edges this test differs from
 		// GetIndexFromPosition.
-		int indexX = (int)((pos.x - x + cellWidth / 2) / cellWidth);
+		int indexX = (int)((pos.x - x) / cellWidth);
 
 		if (indexX < 0 || indexX >= NUMBER_OF_COLUMN) return true;
 
-		int indexY = (int)((y + height + cellHeight / 2 - pos.y) / cellHeight);
+		int indexY = (int)((y + height - pos.y) / cellHeight);
 		if (indexY < 0 || indexY >= NUMBER_OF_ROW) return true;
 
 		return false;
@@ -143,7 +143,7 @@ public class BoardData {
 		Piece.PieceType type = Piece.FromEngineType (piece);
 		
 		// Khong tao quan trong
-		if (type == Piece.PieceType.NONE)
+		if (type == Piece.PieceType.None)
 				return null;
 
 		if (boardPieces [id] != null) {
@@ -224,7 +224,7 @@ public class BoardData {
 				// Update piece type cause of promote
 				// Promote to none means that keep old piece type
 				Piece.PieceType type = Piece.FromEngineType(promoteTo);
-				if (type != Piece.PieceType.NONE)
+				if (type != Piece.PieceType.None)
 					p.SetPieceType(type);
 			});
 		}
@@ -270,6 +270,8 @@ public class BoardData {
 				clone.transform.localRotation = Quaternion.identity;
 				clone.GetComponent<PieceDragAndDrop>().Init();
 				capturedPiece = clone.GetComponent<Piece>();
+				capturedPiece.SetPieceType(Piece.FromEngineType(type));
+				capturedPiece.Index = fid;
 			}
 
 			tp.SetOnFinished (delegate () {
