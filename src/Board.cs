@@ -482,6 +482,7 @@ public class Board : MonoBehaviour, GUIInterface
 			InfomationDialog.Hide();
 			InfomationDialog.SetTitle(Localization.Get("info"));
 			InfomationDialog.SetContent(Localization.Get("claimWinRefused"));
+			InfomationDialog.AddButton("Ok", InfomationDialog.Hide, false);
 			InfomationDialog.Show();
 			return;
 		}
