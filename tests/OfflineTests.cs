@@ -174,4 +174,13 @@ public class OfflineTests
 		FoolsMate().Run("press Ok");
 		Assert.Equal("Menu", Application.loadedLevelName);
 	}
+
+	[Fact]
+	public void FriendRequestsWithoutAConnectionCallBackWithAnError()
+	{
+		Play.Start();
+		bool error = false;
+		NetworkService.GetInstance().FriendRequestAnswer("bob", true, delegate (bool err, string message) { error = err; });
+		Assert.True(error);
+	}
 }
