@@ -350,14 +350,12 @@ public class Board : MonoBehaviour, GUIInterface
 
 	public void Undo()
 	{
-		if (online || moving > 0)
+		if (online || moving > 0 || promoting)
 			return;
 		Move m = engine.undoMove();
 		if (m == null)
 			return;
 
-		promoting = false;
-		PromotePanel.Hide();
 		int[] board = engine.getBoard();
 		Piece piece = data.GetBoardPieces()[m.to];
 		if (m.promoteTo != 0)

@@ -74,6 +74,19 @@ public class OfflineTests
 	}
 
 	[Fact]
+	public void EnPassantAndCastlingMoveAndUndoTheirSecondPiece()
+	{
+		Session s = Play.Start().Run("drag e2 e4", "drag d7 d5", "drag e4 e5", "drag f7 f5", "drag e5 f6");
+		Assert.Equal("...p....", s.Rank(5));
+		s.Run("press Undo");
+		Assert.Equal("...pPp..", s.Rank(5));
+		s.Run("press Redo", "drag g7 f6", "drag g1 f3", "drag a7 a6", "drag f1 c4", "drag a6 a5", "drag e1 g1");
+		Assert.Equal("RNBQ.RK.", s.Rank(1));
+		s.Run("press Undo");
+		Assert.Equal("RNBQK..R", s.Rank(1));
+	}
+
+	[Fact]
 	public void CheckShowsOnTheMoversStatus()
 	{
 		Session s = Play.Start().Run("drag e2 e4", "drag f7 f5", "drag d1 h5");
@@ -107,11 +120,11 @@ public class OfflineTests
 	}
 
 	[Theory]
-	[InlineData("7k/5Q2/8/8/8/8/8/K7 w - - 0 1", 53, 46, GameState.BlackStalemated, "Draw: black is stalemated.")]
-	[InlineData("k7/8/8/8/8/8/5q2/7K b - - 0 1", 13, 22, GameState.WhiteStalemated, "Draw: white is stalemated.")]
-	[InlineData("k7/8/8/8/8/8/8/KR6 w - - 99 80", 1, 9, GameState.Draw50, "Draw by the fifty-move rule.")]
-	[InlineData("k7/8/8/8/8/8/1q6/KN6 w - - 0 1", 0, 9, GameState.DrawNoMate, "Draw: no one can mate.")]
-	public void TheOtherEndStatesGiveTheirResults(string fen, int from, int to, GameState state, string text)
+	[InlineData("7k/5Q2/8/8/8/8/8/K7 w - - 0 1", 53, 46, GameState.BlackStalemated, GameOverDialog.GameResult.BlackStalemate, "Draw: black is stalemated.")]
+	[InlineData("k7/8/8/8/8/8/5q2/7K b - - 0 1", 13, 22, GameState.WhiteStalemated, GameOverDialog.GameResult.WhiteStalemate, "Draw: white is stalemated.")]
+	[InlineData("k7/8/8/8/8/8/8/KR6 w - - 99 80", 1, 9, GameState.Draw50, GameOverDialog.GameResult.Draw50, "Draw by the fifty-move rule.")]
+	[InlineData("k7/8/8/8/8/8/1q6/KN6 w - - 0 1", 0, 9, GameState.DrawNoMate, GameOverDialog.GameResult.DrawNoMate, "Draw: no one can mate.")]
+	public void TheOtherEndStatesGiveTheirResults(string fen, int from, int to, GameState state, GameOverDialog.GameResult result, string text)
 	{
 		ChessController engine = new ChessController(null);
 		engine.newGame(fen);
@@ -120,11 +133,8 @@ public class OfflineTests
 		Assert.Equal(state, engine.getGameState());
 
 		Session s = Play.Start();
-		GameOverDialog dialog = s.Scene.Board.GameOverDialog;
-		dialog.gameObject.SetActive(true);
-		dialog.SetResult(state == GameState.BlackStalemated ? GameOverDialog.GameResult.BlackStalemate
-			: state == GameState.WhiteStalemated ? GameOverDialog.GameResult.WhiteStalemate
-			: state == GameState.Draw50 ? GameOverDialog.GameResult.Draw50 : GameOverDialog.GameResult.DrawNoMate);
+		s.Scene.Board.GameOverDialog.gameObject.SetActive(true);
+		s.Scene.Board.GameOverDialog.SetResult(result);
 		Assert.True(s.Shows("Result: " + text));
 	}
 
