@@ -98,8 +98,6 @@ public class BoardData {
 
 	public bool IsOutSideBoard(Piece p){
 		Vector3 pos = p.gameObject.transform.localPosition;
-		// Half a cell is added before truncating, so near the edges this test differs from
-		// GetIndexFromPosition.
 		int indexX = (int)((pos.x - x) / cellWidth);
 
 		if (indexX < 0 || indexX >= NUMBER_OF_COLUMN) return true;
