@@ -36,7 +36,7 @@ public class BoardData {
 		cellWidth = width / NUMBER_OF_COLUMN;
 		cellHeight = height / NUMBER_OF_ROW;
 		// In GetDuration, moves longer than two and a half rows get the full duration.
-		maxAnimationLength = cellHeight * 2.5f;
+		maxAnimationLength = Mathf.Abs(cellHeight) * 2.5f;
 
 		boardPieces = new Piece[NUMBER_OF_CELL];
 		piecePool = new PiecePool(piecePrototype);
@@ -58,6 +58,7 @@ public class BoardData {
 		height *= ratio;
 		cellWidth = width / NUMBER_OF_COLUMN;
 		cellHeight = height / NUMBER_OF_ROW;
+		maxAnimationLength = Mathf.Abs(cellHeight) * 2.5f;
 		piecePool.UpdateSize (ratio);
 	}
 

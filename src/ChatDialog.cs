@@ -18,6 +18,11 @@ public class ChatDialog : MonoBehaviour
 		NetworkService.GetInstance().OnFriendMessages.Add(OnFriendMessage);
 	}
 
+	void OnDestroy()
+	{
+		NetworkService.GetInstance().OnFriendMessages.Remove(OnFriendMessage);
+	}
+
 	public void SetTarget(string username)
 	{
 		target = username;

@@ -109,11 +109,12 @@ public class ChatPopUp : MonoBehaviour {
 	private void AddPlayfabFriend(string username){
 		PlayFabClientAPI.AddFriend (new AddFriendRequest {
 			FriendUsername = username
-		}, AddFriendCallback, null);
+		}, AddFriendCallback, delegate { AddFriendCallback (new AddFriendResult ()); });
 	}
 
 	void OnDestroy(){
 		destroyed = true;
+		NetworkService.GetInstance ().OnFriendMessages.Remove (OnFriendMessage);
 	}
 
 	private void AddFriendCallback(AddFriendResult result){

@@ -183,6 +183,7 @@ public class GameOnlineControl : MonoBehaviour
 		tex.Apply();
 		
 		byte[] screenshot = tex.EncodeToPNG();
+		Destroy(tex);
 		WWWForm wwwForm = new WWWForm();
 		// The name uses Time.time, e.g. "Board_12.5.png".
 		string picName = "Board_" + Time.time + ".png";

@@ -76,24 +76,24 @@ public class PieceDragAndDrop : UIDragDropItem
 	
 	protected override void OnDragDropRelease(GameObject surface)
 	{
-		// Every tag ends in the same PieceRelease call.
-		if (surface != null && !cancel)
+		// Every tag ends in the same PieceRelease call, and so does a release over nothing.
+		if (!cancel)
 		{
 			bool didReport = false;
 			
-			if (surface.tag == "MovePoint")
+			if (surface != null && surface.tag == "MovePoint")
 			{
 				didReport = true;
 				board.PieceRelease(piece);
 			}
 			
-			if (!didReport && surface.tag == "Board")
+			if (!didReport && surface != null && surface.tag == "Board")
 			{
 				didReport = true;
 				board.PieceRelease(piece);
 			}
 			
-			if (!didReport && surface.tag == "Piece")
+			if (!didReport && surface != null && surface.tag == "Piece")
 			{
 				didReport = true;
 				board.PieceRelease(piece);

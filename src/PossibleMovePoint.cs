@@ -24,7 +24,7 @@ public class PossibleMovePoint : MonoBehaviour
 
 	private void OnSelect(bool selected)
 	{
-		if (board != null)
+		if (selected && board != null)
 		{
 			board.MovePointSelected(Index);
 		}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CuckooEngine;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,18 @@ public class OfflineTests
 		Assert.Equal("PPPPPPPP", s.Rank(2));
 		Assert.Equal("RNBQKBNR", s.Rank(1));
 		Assert.Equal("........", s.Rank(5));
+
+		List<Piece> pieces = new List<Piece>();
+		s.Scene.Board.transform.GetComponentsInChildren(pieces);
+		GameObject pawn = pieces.Find(p => p.Index == 11).gameObject;
+		UICamera.Notify(pawn, "OnDragStart", null);
+		UICamera.Notify(pawn, "OnDrag", new Vector2(0, -1000));
+		UICamera.hoveredObject = null;
+		UICamera.Notify(pawn, "OnDragEnd", null);
+		s.Settle();
+		Assert.Equal("PPPPPPPP", s.Rank(2));
+		s.Run("drag d2 d4");
+		Assert.Equal("...P....", s.Rank(4));
 	}
 
 	[Fact]
@@ -30,6 +43,12 @@ public class OfflineTests
 	{
 		Session s = Play.Start().Run("click g1");
 		Assert.Equal("     * *", s.Marks(3));
+		List<PossibleMovePoint> points = new List<PossibleMovePoint>();
+		s.Scene.Board.transform.GetComponentsInChildren(points);
+		foreach (PossibleMovePoint point in points)
+			UICamera.Notify(point.gameObject, "OnSelect", false);
+		s.Settle();
+		Assert.Equal("........", s.Rank(3));
 		s.Run("point f3");
 		Assert.Equal(".....N..", s.Rank(3));
 		Assert.Equal("        ", s.Marks(3));

@@ -151,6 +151,9 @@ public class OnlineTests
 		Assert.Equal("chat\tal7\thi", bob.Expect("chat"));
 		bob.Send("chat", "al7", "bye");
 		Until(s, () => s.Shows("ChatHistory: bob7: hello | al7: hi | bob7: bye"));
+		NetworkService service = NetworkService.GetInstance();
+		Host.Clear();
+		Assert.Empty(service.OnFriendMessages);
 	}
 
 	[Fact]

@@ -150,5 +150,7 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static int Abs(int value) => Math.Abs(value);
+
+		public static float Abs(float value) => Math.Abs(value);
 	}
 }
