@@ -63,14 +63,14 @@ public class BoardData {
 	}
 
 	public Vector3 GetPositionFromXY(int x, int y){
-		return GetPositionFromIndex (x + y * 8);
+		return GetPositionFromIndex (x + y * NUMBER_OF_COLUMN);
 	}
 
 	public Vector3 GetPositionFromIndex(int index){
 		// This gives the cell centre. With x = 0 and cellWidth = 10, index 10 lands in column 2,
 		// so positionX = 2 * 10 + 0 + 5 = 25.
-		float positionX = (index % 8) * cellWidth + x + cellWidth / 2;
-		float positionY =  y + height - (index / 8) * cellHeight - cellHeight / 2;
+		float positionX = (index % NUMBER_OF_COLUMN) * cellWidth + x + cellWidth / 2;
+		float positionY =  y + height - (index / NUMBER_OF_COLUMN) * cellHeight - cellHeight / 2;
 		return new Vector3 (positionX, positionY, 0);
 	}
 
@@ -80,21 +80,19 @@ public class BoardData {
 		// range-checked.
 		int indexX = (int)((pos.x - x) / cellWidth);
 		int indexY = (int)((y + height - pos.y) / cellHeight);
-		return indexY * 8 + indexX;
+		return indexY * NUMBER_OF_COLUMN + indexX;
 	}
 
 	public int GetIndexX(int index){
-		int indexX = index % 8;
-		return indexX;
+		return index % NUMBER_OF_COLUMN;
 	}
 
 	public int GetIndexY(int index){
-		int indexY = (int)(index / 8);
-		return indexY;
+		return index / NUMBER_OF_COLUMN;
 	}
 
 	public int GetIndex(int indexX, int indexY){
-		return indexY * 8 + indexX;
+		return indexY * NUMBER_OF_COLUMN + indexX;
 	}
 
 	public bool IsOutSideBoard(Piece p){
@@ -130,7 +128,7 @@ public class BoardData {
 	}
 
 	public Piece CreatePieceIfNotExist(int x, int y, int piece, bool animation){
-		int id = x + y * 8;
+		int id = x + y * NUMBER_OF_COLUMN;
 		return CreatePieceIfNotExist (id, piece, animation);
 	}
 
@@ -234,8 +232,8 @@ public class BoardData {
 	}
 
 	public Piece MovePiece(int fx, int fy, int tx, int ty, int promoteTo){
-		int fid = fx + fy * 8;
-		int tid = tx + ty * 8;
+		int fid = fx + fy * NUMBER_OF_COLUMN;
+		int tid = tx + ty * NUMBER_OF_COLUMN;
 
 		return MovePiece (fid, tid, promoteTo);
 	}
@@ -245,8 +243,8 @@ public class BoardData {
 	/// square and returns it.
 	/// </summary>
 	public Piece UndoMovePiece(int fx, int fy, int tx, int ty, int type){
-		int fid = fx + fy * 8;
-		int tid = tx + ty * 8;
+		int fid = fx + fy * NUMBER_OF_COLUMN;
+		int tid = tx + ty * NUMBER_OF_COLUMN;
 		
 		if (boardPieces [fid]) {
 			Piece p = boardPieces[fid];
@@ -258,7 +256,7 @@ public class BoardData {
 			Piece capturedPiece = null;
 
 			if (type != 0){
-				GameObject clone = (GameObject) piecePool.Obtain();
+				GameObject clone = piecePool.Obtain();
 
 				clone.transform.parent = boardObject.transform;
 				clone.layer = boardObject.layer;
