@@ -180,7 +180,7 @@ public class Piece : MonoBehaviour {
 	public bool IsRedPiece()
 	{
 		// None (0) is neither red nor black.
-		return (int)type >= 1 && (int)type <= 6;
+		return type >= PieceType.WhiteKing && type <= PieceType.WhitePawn;
 	}
 	
 	/**
@@ -188,7 +188,7 @@ public class Piece : MonoBehaviour {
 	 */
 	public bool IsBlackPiece()
 	{
-		return (int)type >= 7 && (int)type <= 12;
+		return type >= PieceType.BlackKing && type <= PieceType.BlackPawn;
 	}
 	
 	/**
