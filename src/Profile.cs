@@ -133,7 +133,7 @@ public class Profile : MonoBehaviour
 			Clock.text = times[second];
 		}
 		
-		float value = (float)second / (float)Setting.TURN_TIME_OUT;
+		float value = (float)second / Setting.TURN_TIME_OUT;
 		AvatarMask.fillAmount = value;
 		AvatarMask.color = Color.Lerp(Color.red, Color.green, value);
 		AvatarMask.alpha = 0.85f;
@@ -210,7 +210,7 @@ public class Profile : MonoBehaviour
 				}
 			}
 			
-			float value = (float)time / (float)Setting.TURN_TIME_OUT;
+			float value = (float)time / Setting.TURN_TIME_OUT;
 			AvatarMask.fillAmount = value;
 			AvatarMask.color = Color.Lerp(Color.red, Color.green, value);
 			AvatarMask.alpha = 0.85f;
